@@ -1,0 +1,53 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+public class Crypt
+{
+    private const string Key = "AAAAAAAAAAAAAAAAAAAAAA==";
+
+    private const string IV = "AAAAAAAAAAAAAAAAAAAAAA==";
+
+    /// <summary>
+    /// AES-128 CBC with zero padding; decrypted text can end in trailing NUL characters when the
+    /// plain text is not a multiple of 16 bytes.
+    /// </summary>
+    public static string Encrypt(string text)
+    {
+        RijndaelManaged rijndael = InitRijndeal();
+        ICryptoTransform encryptor = rijndael.CreateEncryptor();
+
+        byte[] textBytes = Encoding.UTF8.GetBytes(text);
+        byte[] encryptedBytes = encryptor.TransformFinalBlock(textBytes, 0, textBytes.Length);
+        encryptor.Dispose();
+
+        return Convert.ToBase64String(encryptedBytes);
+    }
+
+    public static string Decrypt(string text)
+    {
+        RijndaelManaged rijndael = InitRijndeal();
+        ICryptoTransform encryptor = rijndael.CreateDecryptor();
+
+        // Throws on input that is not valid Base64.
+        byte[] textBytes = Convert.FromBase64String(text);
+        byte[] encryptedBytes = encryptor.TransformFinalBlock(textBytes, 0, textBytes.Length);
+        encryptor.Dispose();
+
+        return Encoding.UTF8.GetString(encryptedBytes);
+    }
+
+    private static RijndaelManaged InitRijndeal()
+    {
+        RijndaelManaged rijndael = new RijndaelManaged();
+        rijndael.KeySize = 128;
+        rijndael.BlockSize = 128;
+        rijndael.Mode = CipherMode.CBC;
+        // Zero padding adds nothing when the length is already a multiple of 16 bytes, and it
+        // cannot tell real trailing zero bytes from padding.
+        rijndael.Padding = PaddingMode.Zeros;
+        rijndael.Key = Convert.FromBase64String(Key);
+        rijndael.IV = Convert.FromBase64String(IV);
+        return rijndael;
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+public static partial class RankingConfig
+{
+	public enum RankingType {
+		HighScore,
+	}
+	
+	public static readonly Dictionary<RankingType, string> RANKINGY_KEY_DICT = new Dictionary<RankingType, string>() {
+		{RankingType.HighScore, "YOUR_LEADERBOARD_ID"},
+	};
+	
+	public static readonly Dictionary<AchievementType, string> ACHIEVEMENT_KEY_DICT = new Dictionary<AchievementType, string>() {
+	};
+}

@@ -1,0 +1,80 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public class RingCatController : MonoBehaviour {
+
+  const float MaxFillAmount = 0.95f;
+
+  public Image body;
+  public Image tale;
+  public GameObject face;
+  public RectTransform faceWrapper;
+  public Text label;
+
+  int maxAmount;
+
+  public void Reset() {
+    var rt = this.GetComponent<RectTransform>();
+    gameObject.SetActive(false);
+    rt.localScale = Vector2.zero;
+  }
+
+  public void Show(float duration, TweenCallback action = null) {
+    var rt = this.GetComponent<RectTransform>();
+    gameObject.SetActive(true);
+    rt.DOKill();
+    rt.DOScale(Vector2.one, duration).SetEase(Ease.OutBack).OnComplete(action);
+  }
+
+  public void Hide(float duration, TweenCallback action = null) {
+    var rt = this.GetComponent<RectTransform>();
+    rt.DOKill();
+    rt.DOScale(Vector2.zero, duration).SetEase(Ease.OutQuad).OnComplete(delegate() {
+      gameObject.SetActive(false);
+      if (action != null) action();
+    });
+  }
+
+  public GameObject GetFace() {
+    return face;
+  }
+
+  public void PunchFace() {
+    face.transform.DOKill();
+    face.transform.localScale = Vector2.one;
+    face.transform.DOPunchScale(new Vector2(0.2f, 0.2f), 0.6f, 10);
+  }
+
+  public void ResetAmount(int num, int max) {
+    maxAmount = max;
+    // Fill is scaled so a full quota shows 95% of the ring; max must be non-zero.
+    body.fillAmount = MaxFillAmount * num / maxAmount;
+    UpdateLabelAndFace(num);
+  }
+
+  public void UpdateAmount(int num, float duration, TweenCallback action = null) {
+    float fillAmount = (float)num / maxAmount;
+    // Unlike ResetAmount, fill is the plain ratio capped at 0.95, so near the quota the two
+    // disagree, e.g. 9 of 10 gives 0.855 there but 0.9 here.
+    if (fillAmount > MaxFillAmount) fillAmount = MaxFillAmount;
+    body.DOFillAmount(fillAmount, duration)
+      .SetEase(Ease.OutQuad)
+      .OnUpdate(delegate() {
+        int tmp = Mathf.CeilToInt(maxAmount * body.fillAmount);
+        // The label stays below the target during the tween so the exact target appears only on
+        // completion.
+        if (tmp >= num) tmp = num - 1;
+        UpdateLabelAndFace(tmp);
+      }).OnComplete(delegate() {
+        UpdateLabelAndFace(num);
+        if (action != null) DOVirtual.DelayedCall(0.2f, action);
+      });
+  }
+
+  void UpdateLabelAndFace(int num) {
+    label.text = num + "/" + maxAmount;
+    // The face turns one full revolution over a completely filled ring.
+    faceWrapper.localRotation = Quaternion.Euler(0, 0, -360 * body.fillAmount);
+  }
+}
