@@ -286,7 +286,7 @@ public class CatController : MonoBehaviour {
 			// Repeat
 			Jump(min, max, rotate);
 		});
-		sequence.Goto(ratio * duration);
+		sequence.Goto(ratio * duration, true);
     }
 
 	public void Wave (float power, float duration = 0.6f) {
@@ -324,13 +324,13 @@ public class CatController : MonoBehaviour {
 		// Steps t from 0 to 1, or from 1 to 0 when not clockwise, and places the cat on a circle.
 		// Goto with the ratio sets the starting angle.
 		twMove = DOTween.To(() => start, n => start = n, end, duration).SetEase(Ease.Linear).OnUpdate(() => { SetRoundPosition (radius, start); }).SetLoops(-1);
-		twMove.Goto(duration * ratio);
+		twMove.Goto(duration * ratio, true);
 	}
 
 	public void MovePingPong (Vector2 pos, float ratio = 0.0f, float duration = 3.0f) {
 		// With Yoyo, a full round trip lasts the whole duration, so each leg takes half.
 		twMove = transform.DOLocalMove(pos, duration / 2.0f).SetEase(Ease.InOutQuad).SetLoops(-1, LoopType.Yoyo);
-		twMove.Goto(duration * ratio);
+		twMove.Goto(duration * ratio, true);
 	}
 
 	public void SetRoundPosition (float radius, float ratio){

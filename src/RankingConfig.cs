@@ -5,6 +5,10 @@ public static partial class RankingConfig
 	public enum RankingType {
 		HighScore,
 	}
+
+	// No achievements are defined yet, so ACHIEVEMENT_KEY_DICT stays empty.
+	public enum AchievementType {
+	}
 	
 	public static readonly Dictionary<RankingType, string> RANKINGY_KEY_DICT = new Dictionary<RankingType, string>() {
 		{RankingType.HighScore, "YOUR_LEADERBOARD_ID"},
