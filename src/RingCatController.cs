@@ -48,15 +48,14 @@ public class RingCatController : MonoBehaviour {
 
   public void ResetAmount(int num, int max) {
     maxAmount = max;
-    // Fill is scaled so a full quota shows 95% of the ring; max must be non-zero.
-    body.fillAmount = MaxFillAmount * num / maxAmount;
+    // Fill is the plain share of the quota capped at 0.95, as in UpdateAmount; max must be non-zero.
+    body.fillAmount = Mathf.Min((float)num / maxAmount, MaxFillAmount);
     UpdateLabelAndFace(num);
   }
 
   public void UpdateAmount(int num, float duration, TweenCallback action = null) {
     float fillAmount = (float)num / maxAmount;
-    // Unlike ResetAmount, fill is the plain ratio capped at 0.95, so near the quota the two
-    // disagree, e.g. 9 of 10 gives 0.855 there but 0.9 here.
+    // The plain ratio capped at 0.95, as in ResetAmount, e.g. 9 of 10 gives 0.9.
     if (fillAmount > MaxFillAmount) fillAmount = MaxFillAmount;
     body.DOFillAmount(fillAmount, duration)
       .SetEase(Ease.OutQuad)
