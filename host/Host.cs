@@ -21,12 +21,12 @@ public class Host
     private List<GameObject> shown = new List<GameObject>();
     private int pointerCount;
 
-    // Loads the scene: the old one goes, the new one is built and its first second runs.
-    public Host(Func<EventSystem> buildScene)
+    // Loads the scene: the old one goes, the new one is built and runs its first frames.
+    public Host(Func<EventSystem> buildScene, float seconds = 1)
     {
         PlayerLoop.Reset();
         eventSystem = buildScene();
-        Wait(1);
+        Wait(Math.Max(seconds, FrameTime));
     }
 
     public static int Main(string[] args)
@@ -46,7 +46,7 @@ public class Host
                     return 2;
             }
         }
-        var host = new Host(examples ? ExamplesScene.Build : GameScene.Build);
+        var host = examples ? new Host(ExamplesScene.Build, FrameTime) : new Host(GameScene.Build);
         Console.WriteLine("Commands: look, tap N|PATH, hold N|PATH SECONDS, wait SECONDS" + (examples ? ", drag N|PATH DX DY, twist N|PATH DEGREES" : "") + ", quit.");
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit") host.Run(line);
@@ -173,7 +173,7 @@ public class Host
     // A numbered line for each active object that shows text or a picture, or takes a tap.
     public void Look()
     {
-        shown = PlayerLoop.Roots.ToList().SelectMany(Tree).Where(go => go.activeInHierarchy && Describe(go) != "").ToList();
+        shown = PlayerLoop.Roots.ToList().SelectMany(Tree).Where(go => go.activeInHierarchy && go.transform.GetComponentInParent<Canvas>()?.enabled != false && Describe(go) != "").ToList();
         for (int i = 0; i < shown.Count; i++) Console.WriteLine((i + 1) + ". " + PlayerLoop.PathOf(shown[i]) + " " + Describe(shown[i]));
     }
 
@@ -196,7 +196,10 @@ public class Host
         Toggle toggle = go.GetComponent<Toggle>();
         if (toggle != null) parts.Add(toggle.isOn ? "[toggle on]" : "[toggle off]");
         if (go.GetComponent<EventTrigger>() != null) parts.Add("[press and hold]");
-        if (go.GetComponent<Gesture>() is Gesture g && g.enabled) parts.Add("[touch]");
+        Gesture g = go.GetComponent<Gesture>();
+        if (g != null && g.enabled) parts.Add("[touch]");
+        if (g != null && !(g is PressGesture)) parts.Add("at " + go.transform.position + ", turned " + Mathf.RoundToInt(go.transform.localEulerAngles.z) + "°");
+        if (go.GetComponent<MeshRenderer>() is MeshRenderer mesh) parts.Add("colour #" + ColorUtility.ToHtmlStringRGB(mesh.sharedMaterial.color) + ", size " + go.transform.localScale.x.ToString("0.##"));
         string gauge = GameScene.Gauge(go);
         if (gauge != null) parts.Add(gauge);
         if (go.GetComponent<PointerCursor>() != null) parts.Add("cursor");
