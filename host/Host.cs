@@ -37,10 +37,10 @@ public class Host
             switch (args[i])
             {
                 case "examples": examples = true; break;
-                case "--platform": Application.platform = Enum.Parse<RuntimePlatform>(args[++i]); break;
+                case "--platform" when i + 1 < args.Length && Enum.TryParse(args[i + 1], out RuntimePlatform platform): Application.platform = platform; i++; break;
                 case "--offline": Application.internetReachability = NetworkReachability.NotReachable; break;
-                case "--prefs": PlayerPrefs.path = args[++i]; break;
-                case "--seed": UnityEngine.Random.InitState(int.Parse(args[++i])); break;
+                case "--prefs" when i + 1 < args.Length: PlayerPrefs.path = args[++i]; break;
+                case "--seed" when i + 1 < args.Length && int.TryParse(args[i + 1], out int seed): UnityEngine.Random.InitState(seed); i++; break;
                 default:
                     Console.Error.WriteLine("usage: host [examples] [--platform IPhonePlayer|Android|...] [--offline] [--prefs FILE] [--seed N]");
                     return 2;

@@ -239,12 +239,7 @@ public class GameController : MonoBehaviour {
 	}
 
 	private void OpenOption () {
-		SetEnable(false);
-		home.Hide(0.3f, () => {
-			option.Show(0.3f, () => {
-				SetEnable(true);
-			});
-		});
+		ChangeScreen(home.Hide, option.Show);
 	}
 
 	public void ShowRanking () {
@@ -256,30 +251,27 @@ public class GameController : MonoBehaviour {
 	}
 
 	public void ShowCollection () {
-		SetEnable(false);
 		PlaySE("Ok", 0.8f);
-		home.Hide(0.3f, () => {
-			collection.Show(0.3f, () => {
-				SetEnable(true);
-			});
-		});
+		ChangeScreen(home.Hide, collection.Show);
 	}
 
 	public void ShowCredits () {
-		SetEnable(false);
 		PlaySE("Click", 0.4f);
-		option.Hide(0.3f, () => {
-			credits.Show(0.3f, () => {
-				SetEnable(true);
-			});
-		});
+		ChangeScreen(option.Hide, credits.Show);
 	}
 
 	public void BackToOption () {
-		SetEnable(false);
 		PlaySE("Ok", 0.8f);
-		credits.Hide(0.3f, () => {
-			option.Show(0.3f, () => {
+		ChangeScreen(credits.Hide, option.Show);
+	}
+
+	/// <summary>
+	/// Hides one screen, then shows the other, with input off until the new one is in.
+	/// </summary>
+	private void ChangeScreen (System.Action<float, TweenCallback> hide, System.Action<float, TweenCallback> show) {
+		SetEnable(false);
+		hide(0.3f, () => {
+			show(0.3f, () => {
 				SetEnable(true);
 			});
 		});

@@ -24,37 +24,27 @@ namespace DG.Tweening
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {
-            return Own(target, DOTween.To(() => target.position, v => target.position = v, endValue, duration));
+            return DOTween.To(() => target.position, v => target.position = v, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
-            return Own(target, DOTween.To(() => target.localPosition, v => target.localPosition = v, endValue, duration));
+            return DOTween.To(() => target.localPosition, v => target.localPosition = v, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
-            return Own(target, DOTween.To(() => target.localPosition.x, x =>
-            {
-                Vector3 p = target.localPosition;
-                p.x = x;
-                target.localPosition = p;
-            }, endValue, duration));
+            return DOTween.To(() => target.localPosition.x, x => target.localPosition = new Vector3(x, target.localPosition.y, target.localPosition.z), endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            return Own(target, DOTween.To(() => target.localPosition.y, y =>
-            {
-                Vector3 p = target.localPosition;
-                p.y = y;
-                target.localPosition = p;
-            }, endValue, duration));
+            return DOTween.To(() => target.localPosition.y, y => target.localPosition = new Vector3(target.localPosition.x, y, target.localPosition.z), endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
-            return Own(target, DOTween.To(() => target.localScale, v => target.localScale = v, endValue, duration));
+            return DOTween.To(() => target.localScale, v => target.localScale = v, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
@@ -134,22 +124,12 @@ namespace DG.Tweening
 
         public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration)
         {
-            return Own(target, DOTween.To(() => target.anchoredPosition.x, x =>
-            {
-                Vector2 p = target.anchoredPosition;
-                p.x = x;
-                target.anchoredPosition = p;
-            }, endValue, duration));
+            return DOTween.To(() => target.anchoredPosition.x, x => target.anchoredPosition = new Vector2(x, target.anchoredPosition.y), endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration)
         {
-            return Own(target, DOTween.To(() => target.anchoredPosition.y, y =>
-            {
-                Vector2 p = target.anchoredPosition;
-                p.y = y;
-                target.anchoredPosition = p;
-            }, endValue, duration));
+            return DOTween.To(() => target.anchoredPosition.y, y => target.anchoredPosition = new Vector2(target.anchoredPosition.x, y), endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOPunchAnchorPos(this RectTransform target, Vector2 punch, float duration, int vibrato = 10, float elasticity = 1)
@@ -164,13 +144,7 @@ namespace DG.Tweening
 
         public static Tweener DOFillAmount(this Image target, float endValue, float duration)
         {
-            return Own(target, DOTween.To(() => target.fillAmount, v => target.fillAmount = v, endValue, duration));
-        }
-
-        private static Tweener Own(Component target, Tweener tweener)
-        {
-            tweener.target = target;
-            return tweener;
+            return DOTween.To(() => target.fillAmount, v => target.fillAmount = v, endValue, duration).SetTarget(target);
         }
 
         private static Tweener Punch(Component target, Func<Vector3> get, Action<Vector3> set, Vector3 punch, float duration, int vibrato, float elasticity)

@@ -38,7 +38,7 @@ namespace TouchScript.Examples.Cube
         /// </summary>
         private void pointerPressedHandler(Pointer pointer)
         {
-            if (pointer.Target == null || pointer.Target != gameObject) return;
+            if (pointer.Target != gameObject) return;
             var copy = new Pointer(-pointer.Id, this, pointer.Position, null);
             redirected[pointer] = copy;
             TouchManager.Press(copy);
