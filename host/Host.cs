@@ -173,8 +173,10 @@ public class Host
     // A numbered line for each active object that shows text or a picture, or takes a tap.
     public void Look()
     {
-        shown = PlayerLoop.Roots.ToList().SelectMany(Tree).Where(go => go.activeInHierarchy && go.transform.GetComponentInParent<Canvas>()?.enabled != false && Describe(go) != "").ToList();
-        for (int i = 0; i < shown.Count; i++) Console.WriteLine((i + 1) + ". " + PlayerLoop.PathOf(shown[i]) + " " + Describe(shown[i]));
+        var lines = PlayerLoop.Roots.ToList().SelectMany(Tree).Where(go => go.activeInHierarchy && go.transform.GetComponentInParent<Canvas>()?.enabled != false)
+            .Select(go => (go, text: Describe(go))).Where(line => line.text != "").ToList();
+        shown = lines.Select(line => line.go).ToList();
+        for (int i = 0; i < lines.Count; i++) Console.WriteLine((i + 1) + ". " + PlayerLoop.PathOf(lines[i].go) + " " + lines[i].text);
     }
 
     public IReadOnlyList<GameObject> Shown => shown;
