@@ -173,16 +173,13 @@ public class Host
     // A numbered line for each active object that shows text or a picture, or takes a tap.
     public void Look()
     {
-        var lines = PlayerLoop.Roots.ToList().SelectMany(Tree).Where(go => go.activeInHierarchy && go.transform.GetComponentInParent<Canvas>()?.enabled != false)
+        var lines = PlayerLoop.ActiveObjects().Where(go => go.transform.GetComponentInParent<Canvas>()?.enabled != false)
             .Select(go => (go, text: Describe(go))).Where(line => line.text != "").ToList();
         shown = lines.Select(line => line.go).ToList();
         for (int i = 0; i < lines.Count; i++) Console.WriteLine((i + 1) + ". " + PlayerLoop.PathOf(lines[i].go) + " " + lines[i].text);
     }
 
     public IReadOnlyList<GameObject> Shown => shown;
-
-    private static IEnumerable<GameObject> Tree(GameObject go) =>
-        new[] { go }.Concat(Enumerable.Range(0, go.transform.childCount).SelectMany(i => Tree(go.transform.GetChild(i).gameObject)));
 
     public static string Describe(GameObject go)
     {

@@ -289,8 +289,6 @@ namespace UnityEngine
 
         public int childCount => children.Count;
 
-        public Transform GetChild(int index) => children[index];
-
         // A child's name, or a path of names separated by '/'.
         public Transform Find(string path)
         {
