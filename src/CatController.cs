@@ -517,8 +517,8 @@ public class CatController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Once set, nothing in this class clears the frozen state. The jump, face and move loops all
-	/// check it and stop.
+	/// Once set, nothing in this class clears the frozen state. The jump, face and random move
+	/// loops check it and stop, and the circle and ping-pong moves are killed here.
 	/// </summary>
 	public void Freeze () {
 		isFreeze = true;
@@ -528,6 +528,7 @@ public class CatController : MonoBehaviour {
 		face.transform.DOKill();
 
 		if (gradSeq != null) gradSeq.Kill();
+		if (twMove != null) twMove.Kill();
 
 		Rigidbody2D rBody = GetComponent<Rigidbody2D>();
 		if (rBody != null) {

@@ -9,8 +9,8 @@ public class Crypt
     private const string IV = "AAAAAAAAAAAAAAAAAAAAAA==";
 
     /// <summary>
-    /// AES-128 CBC with zero padding; decrypted text can end in trailing NUL characters when the
-    /// plain text is not a multiple of 16 bytes.
+    /// AES-128 CBC with zero padding; Decrypt drops the trailing NUL characters that the padding
+    /// leaves when the plain text is not a multiple of 16 bytes.
     /// </summary>
     public static string Encrypt(string text)
     {
@@ -34,7 +34,7 @@ public class Crypt
         byte[] encryptedBytes = encryptor.TransformFinalBlock(textBytes, 0, textBytes.Length);
         encryptor.Dispose();
 
-        return Encoding.UTF8.GetString(encryptedBytes);
+        return Encoding.UTF8.GetString(encryptedBytes).TrimEnd('\0');
     }
 
     private static RijndaelManaged InitRijndeal()

@@ -68,8 +68,7 @@ public class EnergyController : MonoBehaviour
         // fills it to 0.4.
         total += num;
         SetBlink();
-        // This kills tweens on the Image, while the scale tween runs on its RectTransform.
-        bar.DOKill(false);
+        bar.rectTransform.DOKill(false);
         bar.rectTransform.DOScale(new Vector2(1, total / 25f), duration).OnComplete(action);
     }
 

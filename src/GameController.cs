@@ -52,8 +52,7 @@ public class GameController : MonoBehaviour {
 		if (saved == string.Empty) {
 			playerData = new PlayerData();
 		} else {
-			// Zero padding leaves trailing '\0' after the JSON.
-			playerData = JsonUtility.FromJson<PlayerData>(Crypt.Decrypt(saved).TrimEnd('\0'));
+			playerData = JsonUtility.FromJson<PlayerData>(Crypt.Decrypt(saved));
 		}
 		catDataList = JsonUtility.FromJson<CatDataList>(LoadText("CatData")).list;
 		localizeDataList = JsonUtility.FromJson<LocalizeDataList>(LoadText("Localize")).list;

@@ -61,9 +61,9 @@ public class RingCatController : MonoBehaviour {
       .SetEase(Ease.OutQuad)
       .OnUpdate(delegate() {
         int tmp = Mathf.CeilToInt(maxAmount * body.fillAmount);
-        // The label stays below the target during the tween so the exact target appears only on
-        // completion.
-        if (tmp >= num) tmp = num - 1;
+        // The label stays below the target, and not below zero, during the tween so the exact
+        // target appears only on completion.
+        if (tmp >= num) tmp = Mathf.Max(num - 1, 0);
         UpdateLabelAndFace(tmp);
       }).OnComplete(delegate() {
         UpdateLabelAndFace(num);

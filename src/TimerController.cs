@@ -54,6 +54,7 @@ public class TimerController : MonoBehaviour {
 		needle.rectTransform.localRotation = Quaternion.Euler(Vector3.zero);
 
 		ResetColor();
+		if(tweener != null) tweener.Kill();
 	
 		// Final bar position, e.g. clock 100 wide and bar 400 wide gives 50 - 400 - 5 = -355.
 		float tgtX = clock.rectTransform.sizeDelta.x / 2 - bar.rectTransform.sizeDelta.x - 5;

@@ -72,7 +72,7 @@ public partial class GameTests : IDisposable
         host.Wait(20);
     }
 
-    private PlayerData Saved() => JsonUtility.FromJson<PlayerData>(Crypt.Decrypt(PlayerPrefs.GetString("PlayerData")).TrimEnd('\0'));
+    private PlayerData Saved() => JsonUtility.FromJson<PlayerData>(Crypt.Decrypt(PlayerPrefs.GetString("PlayerData")));
 
     [Fact]
     public void G1_HomeShowsPlayAndOptions_BestAndRankingAfterAScoredGame()
