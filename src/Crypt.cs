@@ -14,7 +14,7 @@ public class Crypt
     /// </summary>
     public static string Encrypt(string text)
     {
-        RijndaelManaged rijndael = InitRijndeal();
+        RijndaelManaged rijndael = InitRijndael();
         ICryptoTransform encryptor = rijndael.CreateEncryptor();
 
         byte[] textBytes = Encoding.UTF8.GetBytes(text);
@@ -26,18 +26,18 @@ public class Crypt
 
     public static string Decrypt(string text)
     {
-        RijndaelManaged rijndael = InitRijndeal();
-        ICryptoTransform encryptor = rijndael.CreateDecryptor();
+        RijndaelManaged rijndael = InitRijndael();
+        ICryptoTransform decryptor = rijndael.CreateDecryptor();
 
         // Throws on input that is not valid Base64.
         byte[] textBytes = Convert.FromBase64String(text);
-        byte[] encryptedBytes = encryptor.TransformFinalBlock(textBytes, 0, textBytes.Length);
-        encryptor.Dispose();
+        byte[] decryptedBytes = decryptor.TransformFinalBlock(textBytes, 0, textBytes.Length);
+        decryptor.Dispose();
 
-        return Encoding.UTF8.GetString(encryptedBytes).TrimEnd('\0');
+        return Encoding.UTF8.GetString(decryptedBytes).TrimEnd('\0');
     }
 
-    private static RijndaelManaged InitRijndeal()
+    private static RijndaelManaged InitRijndael()
     {
         RijndaelManaged rijndael = new RijndaelManaged();
         rijndael.KeySize = 128;

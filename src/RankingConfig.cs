@@ -10,7 +10,7 @@ public static partial class RankingConfig
 	public enum AchievementType {
 	}
 	
-	public static readonly Dictionary<RankingType, string> RANKINGY_KEY_DICT = new Dictionary<RankingType, string>() {
+	public static readonly Dictionary<RankingType, string> RANKING_KEY_DICT = new Dictionary<RankingType, string>() {
 		{RankingType.HighScore, "YOUR_LEADERBOARD_ID"},
 	};
 	

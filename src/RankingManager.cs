@@ -120,10 +120,10 @@ public class RankingManager : SingletonMonoBehaviour<RankingManager> {
     	return;
     }
 
-    string leadersboardKey = RankingConfig.RANKINGY_KEY_DICT[rankingType];
+    string leaderboardKey = RankingConfig.RANKING_KEY_DICT[rankingType];
 
-    Debug.Log(leadersboardKey + "に" + score + "を送信");
-    Social.ReportScore(score, leadersboardKey, ReportScoreCallBack);
+    Debug.Log(leaderboardKey + "に" + score + "を送信");
+    Social.ReportScore(score, leaderboardKey, ReportScoreCallBack);
   }
 
   void ReportBufferedScore() {
