@@ -334,7 +334,7 @@ public class CatController : MonoBehaviour {
 	}
 
 	public void SetRoundPosition (float radius, float ratio){
-		float phase = (float)(Mathf.PI * 2 * ratio);
+		float phase = Mathf.PI * 2 * ratio;
 		// Sin is used for x and cos for y, so t = 0 is the top of the circle. As t rises the cat
 		// goes clockwise.
 		transform.localPosition = new Vector2(Mathf.Sin(phase), Mathf.Cos(phase)) * radius;

@@ -187,7 +187,7 @@ public class LandController : MonoBehaviour {
 		
 		for (int i = 0; i < catNum; i++) {
 			var catId = idList[i];
-            var newCat = Instantiate(catController) as CatController;
+            var newCat = Instantiate(catController);
 			var isTarget = (catId == targetId);
             newCat.InitForGame(gameController, this, catId, isTarget);
             if (isTarget && star > 0) {
@@ -201,7 +201,7 @@ public class LandController : MonoBehaviour {
 
             // 陣形
             if (useFormation == FormationCircle) {
-				newCat.SetRoundPosition(roundLength, (float)i / (float)catNum);
+				newCat.SetRoundPosition(roundLength, (float)i / catNum);
             } else if (useFormation == FormationGrid) {
                 newCat.transform.localPosition = new Vector2(
                     (gridSize.x - frameSize.x)/2f + gridSize.x * (i % col),

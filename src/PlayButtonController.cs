@@ -8,12 +8,12 @@ public class PlayButtonController : MonoBehaviour {
 
 	private GameController gameController;
 	private TweenCallback callback;
-	private Vector2 def;
+	private Vector2 defPos;
 
 	public void Init(GameController gController, TweenCallback action=null){
 		gameController = gController;
 		callback = action;
-		def = button.anchoredPosition;
+		defPos = button.anchoredPosition;
 	}
 
 	public void Click(){
@@ -24,7 +24,7 @@ public class PlayButtonController : MonoBehaviour {
 		transform.DOKill();
 		rect.localScale = Vector2.one;
 		button.GetComponent<Button>().interactable = false;
-		button.DOJumpAnchorPos(def, -8, 1, 0.3f).OnComplete(callback);
+		button.DOJumpAnchorPos(defPos, -8, 1, 0.3f).OnComplete(callback);
 	}
 	public void SetInteractable(bool flg){
 		button.GetComponent<Button>().interactable = flg;

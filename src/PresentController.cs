@@ -27,9 +27,9 @@ public class PresentController : MonoBehaviour {
 	public void Show(int catId, bool isNew, TweenCallback action=null){
 		float duration = 0.6f;
 		var baseImg = GetComponent<Image>();
-		var alpha0 = new Color(1, 1, 1, 1);
-		burst.color = alpha0;
-		baseImg.color = alpha0;
+		var white = new Color(1, 1, 1, 1);
+		burst.color = white;
+		baseImg.color = white;
 		burst.rectTransform.DOKill();
 		burst.rectTransform.DOLocalRotate(new Vector3(0, 0, -360), 20, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetLoops(-1);
 		ChangeColor(baseImg, defColor, duration);

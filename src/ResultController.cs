@@ -129,16 +129,16 @@ public class ResultController : MonoBehaviour {
     }).OnComplete(delegate() {
       // Sets the exact final value, since the last update may not show it.
       scoreLabel.text = score.ToString();
-      var rep1 = Instantiate(sparkEffect) as ParticleSystem;
-      rep1.transform.position = scoreLabel.transform.position;
-      rep1.transform.localScale = Vector3.one * 0.7f;
-      rep1.transform.SetParent(gameController.transform);
+      var spark = Instantiate(sparkEffect);
+      spark.transform.position = scoreLabel.transform.position;
+      spark.transform.localScale = Vector3.one * 0.7f;
+      spark.transform.SetParent(gameController.transform);
       // With no stored best, neither the record nor the best label is shown and the flow goes
       // straight to the gift.
       if (playerData.best > 0) {
         if (isNewRecord) {
-          var rep2 = Instantiate(awardEffect) as ParticleSystem;
-          rep2.transform.SetParent(gameController.transform);
+          var award = Instantiate(awardEffect);
+          award.transform.SetParent(gameController.transform);
           gameController.PlaySE("Applause");
           bestLabel.text = "NEW RECORD!";
           bestLabel.rectTransform.localScale = Vector2.zero;
@@ -189,11 +189,11 @@ public class ResultController : MonoBehaviour {
     if (starCounter.GetNum() > 0) {
       // Recursion decrements the counter one star per flight until it reaches zero.
       starCounter.SetNum(starCounter.GetNum() - 1);
-      var rep = Instantiate(starController) as StarController;
-      rep.transform.position = starCounter.transform.position;
-      rep.transform.localScale = new Vector2(0.4f, 0.4f);
-      rep.transform.SetParent(gameController.transform);
-      rep.Move(gift.GetRingCatFace(), 0.6f, duration, delegate() {
+      var star = Instantiate(starController);
+      star.transform.position = starCounter.transform.position;
+      star.transform.localScale = new Vector2(0.4f, 0.4f);
+      star.transform.SetParent(gameController.transform);
+      star.Move(gift.GetRingCatFace(), 0.6f, duration, delegate() {
         gameController.PlaySE("AddStar", 0.3f);
         gift.PunchRingCatFace();
         AddStarsToGift(duration);

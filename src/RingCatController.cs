@@ -60,11 +60,11 @@ public class RingCatController : MonoBehaviour {
     body.DOFillAmount(fillAmount, duration)
       .SetEase(Ease.OutQuad)
       .OnUpdate(delegate() {
-        int tmp = Mathf.CeilToInt(maxAmount * body.fillAmount);
+        int shownNum = Mathf.CeilToInt(maxAmount * body.fillAmount);
         // The label stays below the target, and not below zero, during the tween so the exact
         // target appears only on completion.
-        if (tmp >= num) tmp = Mathf.Max(num - 1, 0);
-        UpdateLabelAndFace(tmp);
+        if (shownNum >= num) shownNum = Mathf.Max(num - 1, 0);
+        UpdateLabelAndFace(shownNum);
       }).OnComplete(delegate() {
         UpdateLabelAndFace(num);
         if (action != null) DOVirtual.DelayedCall(0.2f, action);

@@ -35,7 +35,7 @@ public class RocketController : MonoBehaviour {
   void AddEffect() {
     // Spawns a trail particle only every fifth frame, so density varies with frame rate.
     if (Time.frameCount % 5 == 0) {
-      var particle = Instantiate(rocketEffect) as ParticleSystem;
+      var particle = Instantiate(rocketEffect);
       // The trail appears 30% of the sprite height below the rocket centre.
       particle.transform.position = new Vector2(transform.position.x, transform.position.y + GetComponent<SpriteRenderer>().size.y * -0.3f);
       particle.transform.SetParent(transform.parent);

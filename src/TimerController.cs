@@ -57,18 +57,18 @@ public class TimerController : MonoBehaviour {
 		if(tweener != null) tweener.Kill();
 	
 		// Final bar position, e.g. clock 100 wide and bar 400 wide gives 50 - 400 - 5 = -355.
-		float tgtX = clock.rectTransform.sizeDelta.x / 2 - bar.rectTransform.sizeDelta.x - 5;
+		float targetX = clock.rectTransform.sizeDelta.x / 2 - bar.rectTransform.sizeDelta.x - 5;
 
-		tweener = bar.rectTransform.DOAnchorPosX(tgtX, timerSec).OnUpdate(() => {
+		tweener = bar.rectTransform.DOAnchorPosX(targetX, timerSec).OnUpdate(() => {
 			// The stripe moves opposite to the bar so it appears to stay still on screen.
 			stripe.rectTransform.anchoredPosition = new Vector2(bar.rectTransform.anchoredPosition.x * -1, stripe.rectTransform.anchoredPosition.y);
 
-			// With linear easing, g is the fraction of time elapsed, from 0 to 1.
-			float g = bar.rectTransform.anchoredPosition.x / tgtX; 
-			needle.rectTransform.localRotation = Quaternion.Euler(0, 0, -360.0f * g);
+			// With linear easing, progress is the fraction of time elapsed, from 0 to 1.
+			float progress = bar.rectTransform.anchoredPosition.x / targetX; 
+			needle.rectTransform.localRotation = Quaternion.Euler(0, 0, -360.0f * progress);
 
-			// Blinking starts when hurrySec remain; timerSec 10 and hurrySec 3 start it at g 0.7.
-			if(!blinkSeq.IsPlaying() && g >= (1.0f - hurrySec / timerSec)) blinkSeq.Play();
+			// Blinking starts when hurrySec remain; timerSec 10 and hurrySec 3 start it at progress 0.7.
+			if(!blinkSeq.IsPlaying() && progress >= (1.0f - hurrySec / timerSec)) blinkSeq.Play();
 		}).SetEase(Ease.Linear).OnComplete(() => {
 			ResetColor();
 
