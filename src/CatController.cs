@@ -490,20 +490,19 @@ public class CatController : MonoBehaviour {
 		face.Normal();
 		ChangeWhiskersAndEarsRandom();
 
-		float duration = 0.2f;
+		float distance = 0.2f;
 		float angle = 15.0f;
 		float time = 0.4f;
 		Ease ease = Ease.InOutQuad;
 		body.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, angle));
-		// This value is both the sway time and the side-to-side distance, so the sway runs from
-		// -0.2 to 0.2.
-		body.transform.localPosition = new Vector2(duration * -1.0f, 0.0f);
+		// The body sways side to side from -distance to distance, -0.2 to 0.2.
+		body.transform.localPosition = new Vector2(distance * -1.0f, 0.0f);
 		if (gradSeq != null) gradSeq.Kill();
 		gradSeq = DOTween.Sequence ();
 		gradSeq.Append(body.transform.DOLocalRotate(new Vector3(0, 0, angle * -1.0f), time).SetEase(ease));
-		gradSeq.Join(body.transform.DOLocalMoveX(duration, time).SetEase(ease));
+		gradSeq.Join(body.transform.DOLocalMoveX(distance, time).SetEase(ease));
 		gradSeq.Append(body.transform.DOLocalRotate(new Vector3(0, 0, angle), time).SetEase(ease));
-		gradSeq.Join(body.transform.DOLocalMoveX(duration * -1.0f, time).SetEase(ease));
+		gradSeq.Join(body.transform.DOLocalMoveX(distance * -1.0f, time).SetEase(ease));
 		gradSeq.SetLoops(-1);
 	}
 

@@ -7,11 +7,11 @@ public class CatData
 
     public int point;
 
+    public int rarity = 1;
+
     /// <summary>
     /// Colors are hex strings without the leading hash; callers prepend it before parsing.
     /// </summary>
-    public int rarity = 1;
-
     public string color = "FFFFFF";
 
     public string earLColor = "FFFFFF";
